@@ -143,13 +143,17 @@ namespace UnityEngine
     /// <summary>A script: its own Start runs once, then its Update every frame.</summary>
     public class MonoBehaviour : Behaviour
     {
+        private readonly List<IEnumerator> _coroutines = new List<IEnumerator>();
         private bool _started;
 
         public void StartCoroutine(IEnumerator routine)
         {
+            _coroutines.Add(routine);
             if (routine.MoveNext())
                 Player.Coroutines.Add(routine);
         }
+
+        public void StopAllCoroutines() => Player.Coroutines.RemoveAll(_coroutines.Contains);
 
         internal override void Begin()
         {
@@ -369,7 +373,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads the file at a path or file:// URI; error is set when it can't.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -386,6 +390,10 @@ namespace UnityEngine
         public byte[] bytes { get; }
 
         public string error { get; }
+
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>A camera; the stand-in renders nothing.</summary>

@@ -41,13 +41,13 @@ namespace Albezo.Zenvirel.Tests
         }
 
         [Fact]
-        public void IntroStaysWhenADataSetFileIsMissing()
+        public void IntroMovesOnWhenADataSetFileIsMissing()
         {
             var streaming = Directory.CreateTempSubdirectory().FullName;
             Directory.CreateDirectory(Path.Combine(streaming, "Vuforia"));
             File.WriteAllText(Path.Combine(streaming, "Vuforia", "CyneRo.dat"), "");
 
-            Assert.Contains("Intro#0 Portrait extracted=False", new App(streaming, _persistent).Do("wait 4"));
+            Assert.Contains("Instruction#1", new App(streaming, _persistent).Do("wait 3.1"));
         }
 
         [Fact]
@@ -132,6 +132,11 @@ namespace Albezo.Zenvirel.Tests
         public void EscapeReturnsToArAndDoesNothingInAr()
         {
             var app = InMain();
+            app.Do("wait 3.04");
+            app.Do("key escape");
+            Assert.Contains(ArState + " clip= playing=False exposure=0.00", app.Do("wait 3"));
+
+            app = InMain();
             app.Do("look 270 0");
             Assert.Contains("xr=(False)", app.Do("key escape"));
 

@@ -48,12 +48,14 @@ namespace Albezo.Zenvirel.IntroScene
                     {
                         Debug.LogWarningFormat("Something went wrong while extracting file {0} from obb: {1}", uri,
                             www.error);
-                        // On error the coroutine stops without setting AreExtracted, so an intro
-                        // waiting on it never advances.
-                        yield break;
+                        www.Dispose();
+                        // A dataset missing a file is of no use, so the rest is skipped, but the
+                        // intro still moves on.
+                        break;
                     }
 
                     Save(www, outputFilePath);
+                    www.Dispose();
                     // Yields a frame between files so the copy does not stall rendering.
                     yield return new WaitForEndOfFrame();
                 }

@@ -40,6 +40,9 @@ namespace Albezo.Zenvirel.MainScene.Scripts
             // The mode is set before the coroutine runs, so gaze calls on the following frames are
             // rejected.
             _activeMode = Mode.Ar;
+            // A VR switch, prepare or fade still under way would otherwise finish in AR.
+            StopAllCoroutines();
+            _player.prepareCompleted -= _player_prepareCompleted;
             StartCoroutine(GoToArCoroutine());
         }
 
