@@ -16,7 +16,8 @@ namespace UnityEngine
     public static class Player
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
-        internal static readonly List<IEnumerator> Coroutines = new List<IEnumerator>();
+        internal static readonly List<(MonoBehaviour Owner, IEnumerator Routine)> Coroutines =
+            new List<(MonoBehaviour Owner, IEnumerator Routine)>();
         internal static AsyncOperation PendingLoad;
 
         private static (string Name, Action Build)[] _scenes;
@@ -50,9 +51,10 @@ namespace UnityEngine
             behaviours.ForEach(b => b.Begin());
             behaviours.ForEach(b => b.Tick());
 
-            foreach (var routine in Coroutines.ToArray())
-                if (routine.Current is not CustomYieldInstruction { keepWaiting: true } && !routine.MoveNext())
-                    Coroutines.Remove(routine);
+            foreach (var coroutine in Coroutines.ToArray())
+                if (coroutine.Routine.Current is not CustomYieldInstruction { keepWaiting: true } &&
+                    !coroutine.Routine.MoveNext())
+                    Coroutines.Remove(coroutine);
 
             XRSettings.EndFrame();
         }
@@ -143,17 +145,15 @@ namespace UnityEngine
     /// <summary>A script: its own Start runs once, then its Update every frame.</summary>
     public class MonoBehaviour : Behaviour
     {
-        private readonly List<IEnumerator> _coroutines = new List<IEnumerator>();
         private bool _started;
 
         public void StartCoroutine(IEnumerator routine)
         {
-            _coroutines.Add(routine);
             if (routine.MoveNext())
-                Player.Coroutines.Add(routine);
+                Player.Coroutines.Add((this, routine));
         }
 
-        public void StopAllCoroutines() => Player.Coroutines.RemoveAll(_coroutines.Contains);
+        public void StopAllCoroutines() => Player.Coroutines.RemoveAll(c => c.Owner == this);
 
         internal override void Begin()
         {
