@@ -1,6 +1,5 @@
 using System.Collections;
 using System.IO;
-using Albezo.Zenvirel.Utilities;
 using UnityEngine;
 
 namespace Albezo.Zenvirel.IntroScene

@@ -1,7 +1,6 @@
 using System.Collections;
 using Albezo.Zenvirel.Utilities;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Albezo.Zenvirel.LoadingScene.Graphics

@@ -1,5 +1,4 @@
 using System;
-using Albezo.Zenvirel.Instruction;
 using UnityEngine;
 
 namespace Albezo.Zenvirel.MainScene.Scripts
