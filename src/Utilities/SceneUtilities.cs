@@ -35,10 +35,10 @@ namespace Albezo.Zenvirel.Utilities
             if (delaySeconds > float.Epsilon)
                 yield return new WaitForSeconds(delaySeconds);
 
-            var opt = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex + 1);
+            var operation = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex + 1);
             // Activation is allowed, so the scene switches as soon as loading completes.
-            opt.allowSceneActivation = true;
-            yield return opt;
+            operation.allowSceneActivation = true;
+            yield return operation;
         }
 
         public static IEnumerator LoadSceneCoroutine(string sceneName, Func<bool> until, float delaySeconds = 0f)
