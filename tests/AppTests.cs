@@ -8,7 +8,7 @@ using Xunit;
 namespace Albezo.Zenvirel.Tests
 {
     /// <summary>
-    /// Each job through the start's scenes; one class, so the runs of the one engine never overlap.
+    /// The app's parts through the start's scenes; one class, so the runs of the one engine never overlap.
     /// </summary>
     public class AppTests
     {
